@@ -1,4 +1,4 @@
-// The host's part: builds "SampleScene" as its scene file would and runs its frames.
+// The host's part: builds "SampleScene" and runs its frames.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -101,7 +101,7 @@ public class SceneController : MonoBehaviour
         }
 
         // The flags stop the loss screen and sound from firing again on every step.
-        if (timeRemaining <= 0 && !showWinScreen && !showLossScreen)
+        if (timeRemaining <= 0 && !showWinScreen && !showLossScreen && score < (gridColumns * gridRows) / 2)
         {
             showLossScreen = true;
             GameObject.Find("Loss Screen").transform.position = new Vector3(0, 0, -10);

@@ -62,6 +62,7 @@ public class GameTests
         Assert.Contains("Счет: 0  Попыток: 72", Click(first));
         Assert.Matches("Счет: 1  Попыток: 71(.|\n)*sounds: match\n", Click(second));
         Assert.True(Up(first) && Up(second));
+        Host.Run("wait 107");
         foreach (var pair in cards.Where(c => c.Id != first.Id).GroupBy(c => c.Id))
         {
             Click(pair.First());
