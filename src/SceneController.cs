@@ -73,7 +73,7 @@ public class SceneController : MonoBehaviour
                 }
                 else
                 {
-                    card = Instantiate(originalCard) as MemoryCard;
+                    card = Instantiate(originalCard);
                 }
 
                 // Column-major order: column 2, row 3 gives index 2 * 4 + 3 = 11.
