@@ -47,9 +47,8 @@ public class SceneController : MonoBehaviour
         Cursor.visible = false;
         Vector3 startPos = originalCard.transform.position;
 
-        // 36 slots equal gridRows * gridColumns; each id 0–17 appears exactly twice, so images
-        // needs at least 18 sprites.
-        int[] numbers = new int[36];
+        // Each id 0–17 appears exactly twice, so images needs at least 18 sprites.
+        int[] numbers = new int[gridRows * gridColumns];
         for (var i = 0; i < numbers.Length / 2; i++)
         {
             numbers[i] = i;
